@@ -64,7 +64,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
             public ILanguageModel GetStructuredLanguageModel(ILanguageModelBuilder lmbuilder)
             {
                 var lmbuilder5 = lmbuilder as ILanguageModelBuilder5;
-                var lm = lmbuilder.CreateLanguageModel(gdApp, gdDev, Guid.Empty, "");
+                var lm = lmbuilder.CreateLanguageModel(gdApp, gdDev, gdId, "");
                 // With no commissioning objects, the model stays empty and no GVL or functions are
                 // generated.
                 if (commObjects.All.Any())

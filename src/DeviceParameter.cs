@@ -42,14 +42,14 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
       // normalization
       long lGCD = GreatestCommonDivisor(lInU, lInV);
       
-      // Fraction is negative
+      // Both parts are negative: a negative divisor makes both positive
       if (lInU < 0 && lInV < 0)
         lGCD = (-1) * lGCD;
  
       // A zero GCD arises when both inputs are zero; that case is returned unchanged instead of
       // dividing by zero. Example: (12, -18) becomes (2, -3), so a single minus sign stays where
-      // it was.
-      if (lGCD > 0)
+      // it was, and (-12, -18) becomes (2, 3).
+      if (lGCD != 0)
       {
         lOutU = lInU / lGCD;
         lOutV = lInV / lGCD;

@@ -86,8 +86,8 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 
 		/// <summary>
 		/// Returns "" when the value is not a ushort, so callers never see a code suffix for other
-		/// types. The raw code is always appended in parentheses, e.g. 85 gives "&lt;unknown
-		/// text&gt; (85)".
+		/// types. The raw code is always appended in parentheses, e.g. 85 gives "synchronizing
+		/// (85)" and 50 gives "&lt;unknown text&gt; (50)".
 		/// </summary>
 		public static string TranslateCommunicationState(IOnlineVarRef varRef)
 		{
@@ -113,7 +113,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 			{
 				sb.Append(Strings.CommunicationState_20_29);
 			}
-			else if ((80 <= us) && (us < 89))
+			else if ((80 <= us) && (us <= 89))
 			{
 				sb.Append(Strings.CommunicationState_80_89);
 			}
