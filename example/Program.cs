@@ -15,36 +15,52 @@ namespace Example
   public static class Program
   {
     const int PROJECT = 1;
+    public static ObjectManager Objects;
+    public static LanguageModelManager LanguageModels;
+    public static OnlineManager Online;
 
     [STAThread]
     static void Main()
     {
-      var onlineMgr = new OnlineManager();
-      var languageModelMgr = new LanguageModelManager(onlineMgr);
-      var objectMgr = new ObjectManager();
-      APEnvironment.OnlineMgr = onlineMgr;
-      APEnvironment.LanguageModelMgr = languageModelMgr;
-      APEnvironment.ObjectMgr = objectMgr;
-
+      LoadPlugIn();
       Guid gdApp = Guid.NewGuid();
       Guid gdAxis = Guid.NewGuid();
       Device axis = CreateAxis(Guid.NewGuid());
-      objectMgr.Add(PROJECT, gdAxis, "Axis1", axis);
+      Objects.Add(PROJECT, gdAxis, "Axis1", axis);
 
       Commissioning.PutLanguageModel(gdApp, Guid.NewGuid(), new[] { gdAxis }, PROJECT);
-      foreach (ILanguageModel lm in languageModelMgr.Models.Values)
+      foreach (ILanguageModel lm in LanguageModels.Models.Values)
       {
         Console.WriteLine(lm);
       }
 
-      var frame = new ConnectorEditorFrame(axis, gdApp);
+      Application.EnableVisualStyles();
+      var form = new Form { Width = 760, Height = 500 };
+      form.Text = "Axis1 - " + OpenEditor(axis, gdApp, form).Pages[0].PageName;
+      Application.Run(form);
+    }
+
+    /// <summary>
+    /// Fills the plug-in's services with new ones of the stand-in.
+    /// </summary>
+    public static void LoadPlugIn()
+    {
+      APEnvironment.OnlineMgr = Online = new OnlineManager();
+      APEnvironment.LanguageModelMgr = LanguageModels = new LanguageModelManager(Online);
+      APEnvironment.ObjectMgr = Objects = new ObjectManager();
+    }
+
+    /// <summary>
+    /// Opens the drive editor on connector 0 of the device in a frame, and puts its page on the form.
+    /// </summary>
+    public static SoftMotionDriveEditor OpenEditor(Device device, Guid gdApp, Form form)
+    {
+      var frame = new ConnectorEditorFrame(device, gdApp);
       var editor = new SoftMotionDriveEditor(frame, 0);
       frame.Editor = editor;
-      Application.EnableVisualStyles();
-      var form = new Form { Text = "Axis1 - " + editor.Pages[0].PageName, Width = 760, Height = 500 };
       editor.Pages[0].Control.Dock = DockStyle.Fill;
       form.Controls.Add(editor.Pages[0].Control);
-      Application.Run(form);
+      return editor;
     }
 
     /// <summary>

@@ -135,9 +135,9 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
     /// </summary>
     private static void AddEtcPdoEntries(IParameterSet ps, uint uiInfoBase, uint uiEntryBase, List<object[]> entries)
     {
-      for (uint k = 0; ps.GetParameter(uiInfoBase + k * SMConstants.ETX_RXPDO_INCREMENT) != null; k++)
+      IParameter info;
+      for (uint k = 0; (info = ps.GetParameter(uiInfoBase + k * SMConstants.ETX_RXPDO_INCREMENT)) != null; k++)
       {
-        IParameter info = ps.GetParameter(uiInfoBase + k * SMConstants.ETX_RXPDO_INCREMENT);
         long lNumberOfEntries = ParamAccessor.ToLong(info[SMConstants.ETC_PARAMETER_PDO_NUMBEROFENTRIES]);
         for (uint j = 0; j < lNumberOfEntries; j++)
         {
@@ -168,13 +168,14 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
         return;
       }
       int n = 0;
-      for (; n < entries.Count && con.HostParameterSet.GetParameter(uiParamBase + 1 + (uint)n) != null; n++)
+      IParameter entry;
+      while (n < entries.Count && (entry = con.HostParameterSet.GetParameter(uiParamBase + 1 + (uint)n)) != null)
       {
-        IParameter entry = con.HostParameterSet.GetParameter(uiParamBase + 1 + (uint)n);
         for (int c = 0; c < COLUMNS.Length; c++)
         {
           entry[COLUMNS[c]] = entries[n][c];
         }
+        n++;
       }
       count.Value = n.ToString(CultureInfo.InvariantCulture);
     }

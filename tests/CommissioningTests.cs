@@ -21,14 +21,14 @@ namespace Tests
     [Fact]
     public void GeneratesOneInstancePerDriveAndTwoFunctionsPerBusTask()
     {
-      Host.Load();
+      Example.Program.LoadPlugIn();
       var drives = new[] { Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid() };
-      Host.Objects.Add(Host.PROJECT, drives[0], "Axis1", Example.Program.CreateAxis(TASK1));
-      Host.Objects.Add(Host.PROJECT, drives[1], "Axis2", new SlotDevice(Example.Program.CreateAxis(TASK1)));
-      Host.Objects.Add(Host.PROJECT, drives[2], "Axis3", Example.Program.CreateAxis(TASK2));
+      Example.Program.Objects.Add(Host.PROJECT, drives[0], "Axis1", Example.Program.CreateAxis(TASK1));
+      Example.Program.Objects.Add(Host.PROJECT, drives[1], "Axis2", new SlotDevice(Example.Program.CreateAxis(TASK1)));
+      Example.Program.Objects.Add(Host.PROJECT, drives[2], "Axis3", Example.Program.CreateAxis(TASK2));
 
       Commissioning.PutLanguageModel(APP, Guid.Empty, drives, Host.PROJECT);
-      string sText = Host.LanguageModels.Models.Values.Single().ToString();
+      string sText = Example.Program.LanguageModels.Models.Values.Single().ToString();
 
       Assert.Contains("{attribute 'qualified_only'}", sText);
       Assert.Equal("_Comm_GVL_1F173BD5_7CA5_4C77_8AA7_44CC81C4FEC4.Axis1_comm", Commissioning.InstancePath("Axis1"));
@@ -47,19 +47,19 @@ namespace Tests
 
       // the same inputs give the same names and guids, under the same object
       Commissioning.PutLanguageModel(APP, Guid.Empty, drives, Host.PROJECT);
-      Assert.Equal(sText, Host.LanguageModels.Models.Values.Single().ToString());
+      Assert.Equal(sText, Example.Program.LanguageModels.Models.Values.Single().ToString());
 
       Commissioning.RemoveLanguageModel(Host.PROJECT, APP);
-      Assert.Empty(Host.LanguageModels.Models);
+      Assert.Empty(Example.Program.LanguageModels.Models);
     }
 
     [Fact]
     public void NoDrivesGiveAnEmptyModel()
     {
-      Host.Load();
+      Example.Program.LoadPlugIn();
       Commissioning.PutLanguageModel(APP, Guid.Empty, new Guid[0], Host.PROJECT);
-      Assert.DoesNotContain("VAR_GLOBAL", Host.LanguageModels.Models.Values.Single().ToString());
-      Assert.DoesNotContain("FUNCTION", Host.LanguageModels.Models.Values.Single().ToString());
+      Assert.DoesNotContain("VAR_GLOBAL", Example.Program.LanguageModels.Models.Values.Single().ToString());
+      Assert.DoesNotContain("FUNCTION", Example.Program.LanguageModels.Models.Values.Single().ToString());
     }
   }
 }

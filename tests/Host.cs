@@ -1,8 +1,5 @@
 using System;
 using System.Windows.Forms;
-using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.DeviceEditorSoftMotion;
 using PELTELOR.ElreVia.DeviceObject;
 using Xunit;
@@ -12,32 +9,19 @@ using Xunit;
 namespace Tests
 {
   /// <summary>
-  /// Does the IDE's part for the tests: loads the stand-in's services and opens the drive editor.
+  /// Opens the drive editor as the example does, in a window that is shown.
   /// </summary>
   static class Host
   {
     public const int PROJECT = 1;
-    public static ObjectManager Objects;
-    public static LanguageModelManager LanguageModels;
-    public static OnlineManager Online;
-
-    public static void Load()
-    {
-      APEnvironment.OnlineMgr = Online = new OnlineManager();
-      APEnvironment.LanguageModelMgr = LanguageModels = new LanguageModelManager(Online);
-      APEnvironment.ObjectMgr = Objects = new ObjectManager();
-    }
 
     /// <summary>
     /// The drive editor on connector 0 of the device, its page shown in a window.
     /// </summary>
     public static SoftMotionDriveEditor Open(Device device, Guid gdApp = default)
     {
-      var frame = new ConnectorEditorFrame(device, gdApp);
-      var editor = new SoftMotionDriveEditor(frame, 0);
-      frame.Editor = editor;
       var form = new Form();
-      form.Controls.Add(editor.Pages[0].Control);
+      SoftMotionDriveEditor editor = Example.Program.OpenEditor(device, gdApp, form);
       form.Show();
       return editor;
     }

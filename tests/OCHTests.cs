@@ -26,15 +26,15 @@ namespace Tests
 
     static IOnlineVarRef Watch(object value)
     {
-      Host.Online.GetPlc(APP)["v"] = value;
-      return Host.Online.CreateWatch(new VarRef(APP, "v"));
+      Example.Program.Online.GetPlc(APP)["v"] = value;
+      return Example.Program.Online.CreateWatch(new VarRef(APP, "v"));
     }
 
     [Fact]
     public void WatchesDeliverFormattedValuesAndWritesReachThePlc()
     {
-      Host.Load();
-      Plc plc = Host.Online.GetPlc(APP);
+      Example.Program.LoadPlugIn();
+      Plc plc = Example.Program.Online.GetPlc(APP);
       plc[AXIS + ".wCommunicationState"] = (ushort)100;
       plc[AXIS + ".nAxisState"] = (short)3;
       var shown = new List<string>();
@@ -73,7 +73,7 @@ namespace Tests
     [Fact]
     public void FormattersTranslateStatesAndValues()
     {
-      Host.Load();
+      Example.Program.LoadPlugIn();
       Assert.Equal("not initialized (65535)", OCH.TranslateCommunicationState(Watch((ushort)0xFFFF)));
       Assert.Equal("synchronizing (89)", OCH.TranslateCommunicationState(Watch((ushort)89)));
       Assert.Equal("operational (100)", OCH.TranslateCommunicationState(Watch((ushort)100)));
