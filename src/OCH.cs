@@ -48,10 +48,17 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 			{
 				IVarRef varReference = APEnvironment.LanguageModelMgr.GetVarReference(gdApp, stDriveInstPath + "." + var);
 				// A watch is created only to carry the prepared value for this single write; it is
-				// not returned to the caller.
+				// released after the write.
 				IOnlineVarRef onlineVarRef = APEnvironment.OnlineMgr.CreateWatch(varReference);
-				onlineVarRef.PreparedValue = o;
-				APEnvironment.OnlineMgr.GetApplication(gdApp).WriteVariables(new IOnlineVarRef[] { onlineVarRef });
+				try
+				{
+					onlineVarRef.PreparedValue = o;
+					APEnvironment.OnlineMgr.GetApplication(gdApp).WriteVariables(new IOnlineVarRef[] { onlineVarRef });
+				}
+				finally
+				{
+					onlineVarRef.Release();
+				}
 				return true;
 			}
 			catch

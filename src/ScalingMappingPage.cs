@@ -219,9 +219,10 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 		{
 			if (this._bUpdatingData == false)
 			{
-				// The radio branch writes a parameter, so a writable connector is requested.
+				// The radio branch writes a parameter, so a writable connector is requested; with
+				// none, the motor type is left as it is.
 				IConnector con = m_smc.GetConnector(true);
-				if (sender.Equals(this.rbLinear) || sender.Equals(this.rbRotary))
+				if (con != null && (sender.Equals(this.rbLinear) || sender.Equals(this.rbRotary)))
 				{
 					ParamAccessor pa = new ParamAccessor(con.HostParameterSet);
 					// Devices with ISLINEARMOTOR store the choice. Otherwise it is kept only in

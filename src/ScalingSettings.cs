@@ -78,9 +78,9 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 
     private void _ehDataChanged(object sender, EventArgs e)
     {
-      if (_bUpdatingData == false)
+      if (_bUpdatingData == false && m_getConnector(true) is IConnector con)
       {
-        ParamAccessor pa = new ParamAccessor(m_getConnector(true).HostParameterSet);
+        ParamAccessor pa = new ParamAccessor(con.HostParameterSet);
         if (sender == cbInvertDirection)
         {
           pa.SetBool(DeviceParameter.INVERTDIRECTION, cbInvertDirection.Checked);

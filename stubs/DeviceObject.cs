@@ -240,9 +240,17 @@ namespace PELTELOR.ElreVia.DeviceObject
 
     public IConnectorEditor Editor { get; set; }
     public Guid ApplicationGuid { get; }
+    /// <summary>
+    /// When set, the device can't be modified: no connector is given to modify.
+    /// </summary>
+    public bool ReadOnly { get; set; }
 
     public IConnector GetConnector(int nConnectorId, bool bToModify)
     {
+      if (bToModify && ReadOnly)
+      {
+        return null;
+      }
       return m_device.DeviceConnectors.FirstOrDefault(con => con.ConnectorId == nConnectorId);
     }
 

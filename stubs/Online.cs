@@ -46,6 +46,11 @@ namespace PELTELOR.ElreVia.Core.Online
     private readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
     private readonly List<Watch> m_watches = new List<Watch>();
 
+    /// <summary>
+    /// The number of watches on the PLC's variables that were not released.
+    /// </summary>
+    public int WatchCount { get { return m_watches.Count; } }
+
     public bool Has(string sPath)
     {
       return m_values.ContainsKey(sPath);

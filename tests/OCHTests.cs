@@ -50,9 +50,11 @@ namespace Tests
       Assert.Equal(new[] { "operational (100)", "standstill" }, shown);
 
       plc[AXIS + ".wCommunicationState"] = (ushort)1000;
+      int iWatches = plc.WatchCount;
       Assert.True(OCH.WriteValue("nAxisState", APP, AXIS, (short)5));
       Assert.False(OCH.WriteValue("unknown", APP, AXIS, (short)5));
       Assert.Equal((short)5, plc[AXIS + ".nAxisState"]);
+      Assert.Equal(iWatches, plc.WatchCount);
       Assert.Equal(new[] { "operational (100)", "standstill", "error (1000)", "continuous motion" }, shown);
 
       OCH.SuspendWatches(watches);

@@ -68,6 +68,13 @@ namespace Tests
       Assert.Equal("TRUE", axis.Value(DeviceParameter.ISLINEARMOTOR));
       Assert.True(editor.Find<Control>("m_scalingSettingsLinear").Visible);
       Assert.False(editor.Find<Control>("m_scalingSettingsFull").Visible);
+
+      // a device that can't be modified keeps its motor type and scaling
+      ((ConnectorEditorFrame)editor.GetConnectorEditorFrame()).ReadOnly = true;
+      editor.Find<RadioButton>("rbRotary").PerformClick();
+      editor.Field("m_scalingSettingsLinear", DeviceParameter.SCALINGUNITS).Value = 720;
+      Assert.Equal("TRUE", axis.Value(DeviceParameter.ISLINEARMOTOR));
+      Assert.Equal("360", axis.Value(DeviceParameter.SCALINGUNITS));
     }
 
     [Fact]
