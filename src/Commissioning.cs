@@ -196,7 +196,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
                     var task = Guid.Empty;
                     // Slot devices carry the bus task on the inner device object, so it is
                     // unwrapped before asking for the extension function.
-                    IDeviceObject dobj = dev is ISlotDeviceObject ? ((ISlotDeviceObject)dev).GetDeviceObject() : (IDeviceObject)dev;
+                    IDeviceObject dobj = dev is ISlotDeviceObject ? ((ISlotDeviceObject)dev).GetDeviceObject() : dev;
                     var eprov = dobj as IGenericInterfaceExtensionProvider;
                     if (eprov != null && eprov.IsFunctionAvailable("GetBusTask"))
                     {
@@ -231,7 +231,6 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
                 {
                     this.ns = ns;
                     var metaDev = APEnvironment.ObjectMgr.GetMetaObjectStub(hProject, gdDev);
-                    var msdev = APEnvironment.ObjectMgr.GetObjectToRead(hProject, gdDev)?.Object as IDeviceObject2;
                     // The device name is used as an identifier both for the instance name and for
                     // the connector access, so renaming a device renames its instance.
                     this.devInstName = metaDev.Name;
